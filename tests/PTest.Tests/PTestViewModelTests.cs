@@ -98,7 +98,7 @@ namespace PTest.Tests
                 string value = (string) element.Attribute("Text") ?? (string) element.Attribute("SelectedDate");
                 if (value == null || name == null)
                     continue;
-                Assert.StartsWith("{Binding " + name, value);
+                Assert.Matches(@"^\{Binding " + name + "[,}]", value);
                 if (name != "TextBoxMailslot" && name != "TextBoxTaskSwitch")
                     Assert.Equal("{Binding " + name + "Active}", (string) element.Attribute("IsEnabled"));
             }
