@@ -73,8 +73,11 @@ namespace PTest
 
         public void Load()
         {
-            // Replaces the shared data object, which becomes null if loading fails.
-            ApplicationData.Load(out appData, _appPath);
+            // Replaces the shared data object only if loading succeeds; a failed load keeps it.
+            ApplicationData loaded;
+            ApplicationData.Load(out loaded, _appPath);
+            if (loaded != null)
+                appData = loaded;
         }
 
 

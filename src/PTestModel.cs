@@ -108,8 +108,8 @@ namespace PTest
         }
 
         /// <summary>
-        /// Load replaces App.appData, so afterwards PTestData returns a different model than this
-        /// one.
+        /// A successful load replaces App.appData, so afterwards PTestData returns a different model
+        /// than this one.
         /// </summary>
         public void LoadData()
         {
