@@ -40,7 +40,7 @@ namespace PTest
                         Save(tmpAppData, strDataPath);
                     }
                    
-                    var fileStream = new FileStream(strPath, FileMode.Open, FileAccess.Read);
+                    using var fileStream = new FileStream(strPath, FileMode.Open, FileAccess.Read);
                     var serializer = new XmlSerializer(typeof(ApplicationData));
                     appData = ((ApplicationData)(serializer.Deserialize(fileStream)));
                     fileStream.Close();
@@ -63,7 +63,7 @@ namespace PTest
                 string strPath = strDataPath + XmlFileName;
                 // FileMode.Create truncates an existing file, so no tail of older, longer XML
                 // remains.
-                var fileStream = new FileStream(strPath, FileMode.Create, FileAccess.Write);
+                using var fileStream = new FileStream(strPath, FileMode.Create, FileAccess.Write);
                 var serializer = new XmlSerializer(typeof(ApplicationData));
                 serializer.Serialize(fileStream, appData);
                 fileStream.Flush();
