@@ -930,9 +930,10 @@ namespace PTest
         {
             // The date goes through the picker property so it is stored in dd.MM.yyyy form. The
             // time uses the same HH:mm:ss form and is then cut to the 8-character time limit.
-            DatePickerOrderDate = DateTime.Now;
-            // DateTime.Now is read twice, so date and time can straddle midnight by one tick.
-            TextBoxOrderTime    = DateTime.Now.ToString("HH:mm:ss");
+            // DateTime.Now is read once, so date and time cannot straddle midnight.
+            var now = DateTime.Now;
+            DatePickerOrderDate = now;
+            TextBoxOrderTime    = now.ToString("HH:mm:ss");
         }
 
         private void OnTaskSwitchExecuted(Object obj)
@@ -1014,16 +1015,17 @@ namespace PTest
             if ((ofd.ShowDialog() == true) && (ofd.FileName != null))
             {
                 // Files outside the mailslot folder are rejected because they cannot be expressed
-                // relative to it.
-                if (!ofd.FileName.StartsWith(slidaPath))
+                // relative to it. The folder is compared with its trailing separator, so a sibling
+                // folder such as "C:\slida2" does not match and a root such as "C:\" stays whole.
+                var slidaDir = Path.EndsInDirectorySeparator(slidaPath) ? slidaPath : slidaPath + Path.DirectorySeparatorChar;
+                if (!ofd.FileName.StartsWith(slidaDir))
                 {
                     MessageBoxEx.Show(Resources.ApplicationName, Resources.ErrorImageFilenamePlace, MessageBoxButton.OK, MessageBoxExImage.Error);
                     return;
                 }
 
-                // The +1 skips the separator after the folder. Example: folder "C:\slida" and pick
-                // "C:\slida\img\a.bmp" give "img\a.bmp".
-                TextBoxFilename = ofd.FileName.Substring(slidaPath.Length + 1);
+                // Example: folder "C:\slida" and pick "C:\slida\img\a.bmp" give "img\a.bmp".
+                TextBoxFilename = ofd.FileName.Substring(slidaDir.Length);
             }
         }
 
