@@ -86,7 +86,7 @@ namespace PTest
         /// </summary>
         /// <param name="directory"></param>
         /// <returns></returns>
-        private static string GetDirWithTrailingBackslash(string directory)
+        internal static string GetDirWithTrailingBackslash(string directory)
         {
             // An empty string makes Substring throw because the start index would be -1.
             if (directory.Substring(directory.Length - 1, 1) != "\\")

@@ -1017,7 +1017,7 @@ namespace PTest
                 // Files outside the mailslot folder are rejected because they cannot be expressed
                 // relative to it. The folder is compared with its trailing separator, so a sibling
                 // folder such as "C:\slida2" does not match and a root such as "C:\" stays whole.
-                var slidaDir = Path.EndsInDirectorySeparator(slidaPath) ? slidaPath : slidaPath + Path.DirectorySeparatorChar;
+                var slidaDir = App.GetDirWithTrailingBackslash(slidaPath);
                 if (!ofd.FileName.StartsWith(slidaDir))
                 {
                     MessageBoxEx.Show(Resources.ApplicationName, Resources.ErrorImageFilenamePlace, MessageBoxButton.OK, MessageBoxExImage.Error);
