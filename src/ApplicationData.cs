@@ -36,13 +36,12 @@ namespace PTest
                     // file to open.
                     if (!f.Exists)
                     {
-                         var tmpAppData = new ApplicationData();       // erzeuge file
-                        Save(tmpAppData, strDataPath);
+                        Save(new ApplicationData(), strDataPath);       // erzeuge file
                     }
                    
                     using var fileStream = new FileStream(strPath, FileMode.Open, FileAccess.Read);
                     var serializer = new XmlSerializer(typeof(ApplicationData));
-                    appData = ((ApplicationData)(serializer.Deserialize(fileStream)));
+                    appData = (ApplicationData)serializer.Deserialize(fileStream);
                     fileStream.Close();
                 }
                 catch (Exception e)
