@@ -39,7 +39,7 @@ namespace PTest
             slidaTokenLength += 2;
 
             // initialize the byte array
-            var notifyDescriptionBytes = new byte[slidaTokenLength];
+            var tokenBytes = new byte[slidaTokenLength];
 
             int tokenPos = 0;
             
@@ -48,10 +48,10 @@ namespace PTest
             // The length is written low byte first and covers the whole token, header and CR LF
             // included. Values "AB" and "C" give 4 + 3 + 2 + 2 = 11, so the header starts 0x0B
             // 0x00. Only the low 16 bits of the length are kept.
-            notifyDescriptionBytes[tokenPos++] = (byte) (length & 0xff);
-            notifyDescriptionBytes[tokenPos++] = (byte) ((length >> 8) & 0xff);
-            notifyDescriptionBytes[tokenPos++] = (byte) TokenName;
-            notifyDescriptionBytes[tokenPos++] = 0;
+            tokenBytes[tokenPos++] = (byte) (length & 0xff);
+            tokenBytes[tokenPos++] = (byte) ((length >> 8) & 0xff);
+            tokenBytes[tokenPos++] = (byte) TokenName;
+            tokenBytes[tokenPos++] = 0;
 
             // token content
             foreach (string tokt in tokenValues)
@@ -59,17 +59,17 @@ namespace PTest
                 // GetBytes yields the same count that GetByteCount reported above, so the writes
                 // stay inside the array.
                 byte[] tokenText = new ASCIIEncoding().GetBytes(tokt);
-                tokenText.CopyTo(notifyDescriptionBytes, tokenPos);
+                tokenText.CopyTo(tokenBytes, tokenPos);
                 tokenPos += tokenText.Count();
-                notifyDescriptionBytes[tokenPos++] = 0;
+                tokenBytes[tokenPos++] = 0;
             }
             
             // crlf
-            notifyDescriptionBytes[tokenPos++] = 13;
+            tokenBytes[tokenPos++] = 13;
             // This is the last byte, so the array is exactly full and no increment is needed.
-            notifyDescriptionBytes[tokenPos] = 10; 
+            tokenBytes[tokenPos] = 10; 
 
-            return notifyDescriptionBytes;
+            return tokenBytes;
         }
 
         /// <summary>
