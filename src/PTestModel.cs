@@ -142,12 +142,12 @@ namespace PTest
             ImageNo = GenerateIntStringInc(ImageNo);
             ImageType = GenerateRandomTakeType();
             // The image date is no earlier than 1990-01-01 or the birth date, whichever is later.
-            DateTime dtImage = dtBirthday > new DateTime(1990, 1, 1) ? dtBirthday : new DateTime(1990, 1, 1);
-            DateTime dtImage1 = GenerateRandomDateTime(dtImage);
-            DateOfImage = dtImage1.ToString("dd.MM.yyyy");
+            DateTime dtImageMin = dtBirthday > new DateTime(1990, 1, 1) ? dtBirthday : new DateTime(1990, 1, 1);
+            DateTime dtImage = GenerateRandomDateTime(dtImageMin);
+            DateOfImage = dtImage.ToString("dd.MM.yyyy");
             // The seconds are always 00 because both the start dates and the random offset are in
             // whole minutes.
-            TimeOfImage = dtImage1.ToString("HH:mm:ss");
+            TimeOfImage = dtImage.ToString("HH:mm:ss");
             Reason = GenerateStringInc(Reason);
             Diagnosis = GenerateStringInc(Diagnosis);
         }
@@ -251,12 +251,10 @@ namespace PTest
         /// </summary>
         private DateTime GenerateRandomDateTime(DateTime minDate)
         {
-            DateTime tmpDate = DateTime.Now;
-            tmpDate = tmpDate.AddYears(-4);
-            TimeSpan ts = tmpDate - minDate;          
+            DateTime maxDate = DateTime.Now.AddYears(-4);
+            TimeSpan ts = maxDate - minDate;          
 
-            TimeSpan rdT = new TimeSpan(0, _randomGenerator.Next(0, (int) ts.TotalMinutes), 0);
-            return minDate + rdT;
+            return minDate + new TimeSpan(0, _randomGenerator.Next(0, (int) ts.TotalMinutes), 0);
         }
 
         /// <summary>
@@ -269,20 +267,17 @@ namespace PTest
             string mas = " ";
             string kv = " ";
 
-            int doAufnahme = _randomGenerator.Next(0,25);
             // "V" comes up only when Next returns 0, a chance of 1 in 25. Otherwise the result is
             // "X".
-            string schicht = doAufnahme > 0 ? "X" : "V";
+            string schicht = _randomGenerator.Next(0,25) > 0 ? "X" : "V";
 
             switch (schicht)
             {
                 case "V":
                     {
                         kv = "I";
-                        int d0 = _randomGenerator.Next(1, 5);
-                        mov = d0.ToString();
-                        int d1 = _randomGenerator.Next(1, 9);
-                        mas = d1.ToString();
+                        mov = _randomGenerator.Next(1, 5).ToString();
+                        mas = _randomGenerator.Next(1, 9).ToString();
                         break;
                     }
                 case "X":
@@ -293,19 +288,15 @@ namespace PTest
                             case 0:
                                 {
                                     kv = "I";
-                                    int d0 = _randomGenerator.Next(1, 5);
-                                    mov = d0.ToString();
-                                    int d1 = _randomGenerator.Next(1, 9);
-                                    mas = d1.ToString();
+                                    mov = _randomGenerator.Next(1, 5).ToString();
+                                    mas = _randomGenerator.Next(1, 9).ToString();
                                     break;
                                 }
                             case 1:
                                 {
                                     kv = "C";
-                                    int d0 = _randomGenerator.Next(1, 3);
-                                    mov = d0.ToString();
-                                    int d1 = _randomGenerator.Next(1, 3);
-                                    mas = d1.ToString();
+                                    mov = _randomGenerator.Next(1, 3).ToString();
+                                    mas = _randomGenerator.Next(1, 3).ToString();
                                     break;
                                 }
                             case 2:
