@@ -42,7 +42,6 @@ namespace PTest
                     using var fileStream = new FileStream(strPath, FileMode.Open, FileAccess.Read);
                     var serializer = new XmlSerializer(typeof(ApplicationData));
                     appData = (ApplicationData)serializer.Deserialize(fileStream);
-                    fileStream.Close();
                 }
                 catch (Exception e)
                 {
@@ -66,7 +65,6 @@ namespace PTest
                 var serializer = new XmlSerializer(typeof(ApplicationData));
                 serializer.Serialize(fileStream, appData);
                 fileStream.Flush();
-                fileStream.Close();
             }
             catch (Exception e)
             {
